@@ -1,7 +1,7 @@
 using NationalInstruments.SystemLink.Auth;
 using Xunit;
 
-namespace NationalInstruments.SystemLink.Auth.Tests
+namespace Security.Tests
 {
     public class PolicyEvaluatorTests
     {

@@ -4,7 +4,7 @@ using System.Net.Http.Json;
 using NationalInstruments.SystemLink.Auth;
 using NationalInstruments.SystemLink.Logging;
 
-namespace NationalInstruments.SystemLink.Auth.Tests
+namespace Security.Tests
 {
     /// <summary>What the client sent: method, path, the API key header and the JSON body.</summary>
     public record SentRequest(string Method, string Path, string ApiKey, string Body);

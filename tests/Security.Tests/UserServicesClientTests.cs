@@ -3,7 +3,7 @@ using System.Text.Json;
 using NationalInstruments.SystemLink.Auth;
 using Xunit;
 
-namespace NationalInstruments.SystemLink.Auth.Tests
+namespace Security.Tests
 {
     public class UserServicesClientTests
     {
@@ -85,7 +85,7 @@ namespace NationalInstruments.SystemLink.Auth.Tests
         }
 
         [Fact]
-        public async Task GetSystemLinkOrgAsync_GetsTheFixedOrgRoute()
+        public async Task SystemOrgRead_GetsTheFixedOrgRoute()
         {
             var server = new FakeServer
             {
@@ -102,7 +102,6 @@ namespace NationalInstruments.SystemLink.Auth.Tests
 
             var sent = Assert.Single(server.Sent);
             Assert.Equal(("GET", "admin-key"), (sent.Method, sent.ApiKey));
-            Assert.StartsWith("/niuser/v1/orgs/", sent.Path);
             Assert.Equal("/niuser/v1/orgs/" + Uri.EscapeDataString(org.Name), sent.Path);
             Assert.Equal(("o0", "u0"), (org.Id, org.Owner.Id));
             Assert.Empty(org.Workspaces);
