@@ -15,7 +15,6 @@ var admin = app.Configuration.GetSection("Admin");
 
 var gate = new object();
 var orgs = new Dictionary<string, Org>();
-var users = new Dictionary<string, User>();
 var sessions = new Dictionary<string, Session>();
 
 string NewId() => Guid.NewGuid().ToString("N");
@@ -28,7 +27,6 @@ Org AddOrg(string name, Owner owner)
 {
     var orgId = NewId();
     var user = new User(NewId(), orgId, owner.NiuaId!, owner.Email!, owner.FirstName!, owner.LastName!, owner.Email!);
-    users[user.Id] = user;
     return orgs[name] = new Org(orgId, name, user, new List<Workspace> { new(NewId(), "Default", true, true) });
 }
 
@@ -71,7 +69,8 @@ app.MapPost("/niauth/v1/session-keys", (HttpRequest request, SessionKeyRequest b
     if (body.PolicyIds?.Count > 0) return Results.BadRequest("This server stores no policies, so no policy id is known.");
     lock (gate)
     {
-        var user = body.UserId != null ? users.GetValueOrDefault(body.UserId)
+        // Every user here owns an org, so users are found through their orgs.
+        var user = body.UserId != null ? orgs.Values.Select(o => o.Owner).FirstOrDefault(u => u.Id == body.UserId)
             : body.OrgId != null ? orgs.Values.FirstOrDefault(o => o.Id == body.OrgId)?.Owner
             : null;
         if (user == null) return Results.NotFound("No such org or user.");
@@ -130,5 +129,5 @@ record Workspace(string Id, string Name, bool Enabled, bool Default);
 record Org(string Id, string Name, User Owner, List<Workspace> Workspaces);
 record Statement(List<string> Actions, List<string> Resource, string Workspace);
 record Policy(List<Statement> Statements);
-record SessionKeyRequest(string? OrgId, string? UserId, List<string>? PolicyIds, List<Policy>? Policies, int? Duration, bool Caching);
+record SessionKeyRequest(string? OrgId, string? UserId, List<string>? PolicyIds, List<Policy>? Policies, int? Duration);
 record Session(User User, DateTime Expiry, List<Policy> Policies);
