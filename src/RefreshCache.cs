@@ -79,8 +79,7 @@ namespace NationalInstruments.SystemLink.Auth
 
         private void StartRefreshThread()
         {
-            // A background thread does not keep the process alive, and nothing here stops the
-            // loop, so it runs until the process exits.
+            // A background thread does not keep the process alive; the loop ends after Dispose.
             var thread = new Thread(StartRefreshKeys)
             {
                 IsBackground = true
@@ -90,7 +89,7 @@ namespace NationalInstruments.SystemLink.Auth
 
         private async void StartRefreshKeys()
         {
-            while (true)
+            while (!_disposedValue)
             {
                 try
                 {
@@ -178,8 +177,6 @@ namespace NationalInstruments.SystemLink.Auth
             {
                 if (disposing)
                 {
-                    // Only the cache is disposed; the refresh thread keeps running and may use the
-                    // disposed cache afterwards.
                     _cache?.Dispose();
                 }
                 _disposedValue = true;

@@ -58,6 +58,19 @@ namespace Security.Tests
         }
 
         [Fact]
+        public async Task Dispose_StopsTheRefreshLoop()
+        {
+            var calls = 0;
+            var cache = new RefreshCache<string>(new TestLogger(), Options(key => Task.FromResult("fresh " + Interlocked.Increment(ref calls))).Build());
+            cache.Dispose();
+            await Task.Delay(200);
+
+            cache.TriggerRefresh("k");
+            await Task.Delay(200);
+            Assert.Equal(0, calls);
+        }
+
+        [Fact]
         public async Task Set_UsesTheDefaultExpiration_UnlessAPolicyIsGiven()
         {
             using var cache = new RefreshCache<string>(new TestLogger(), new RefreshCacheOptions<string>.Builder()
