@@ -170,7 +170,7 @@ namespace NationalInstruments.SystemLink.Auth
                 .OrResult(r => _httpStatusCodesWorthRetrying.Contains((int)r.StatusCode))
                 .FallbackAsync(
                     fallbackValue: new HttpResponseMessage(),
-                    onFallbackAsync: (exception, context) =>
+                    onFallbackAsync: (outcome, context) =>
                     {
                         throw new HttpRequestException($"Failed to invoke Uri {requestUri} after {retryCount} attempts.");
                     });
@@ -180,10 +180,10 @@ namespace NationalInstruments.SystemLink.Auth
                 .Or<TimeoutException>()
                 .OrResult(r => _httpStatusCodesWorthRetrying.Contains((int)r.StatusCode))
                 .WaitAndRetryAsync(sleepDurations,
-                    onRetry: (exception, timeSpan, currentRetryCount, context) =>
+                    onRetry: (outcome, timeSpan, currentRetryCount, context) =>
                     {
                         _logger.LogInfo(
-                            $"Request attempt {currentRetryCount} of {retryCount} for Uri {requestUri}. {GetLogMessage(exception)}");
+                            $"Request attempt {currentRetryCount} of {retryCount} for Uri {requestUri}. {GetLogMessage(outcome)}");
                     });
             return Policy.WrapAsync(fallbackPolicy, retryPolicy);
         }
@@ -195,13 +195,13 @@ namespace NationalInstruments.SystemLink.Auth
             return Backoff.DecorrelatedJitterBackoffV2(_initialWaitDuration, retryCount);
         }
 
-        private string GetLogMessage(DelegateResult<HttpResponseMessage> exception)
+        private string GetLogMessage(DelegateResult<HttpResponseMessage> outcome)
         {
             // A DelegateResult holds either an exception or a result, so only one of the two is
             // read.
-            return exception.Exception == null
-                ? $"Status code: {exception.Result.StatusCode.ToString()}"
-                : $"Exception: {exception.Exception.Message}";
+            return outcome.Exception == null
+                ? $"Status code: {outcome.Result.StatusCode.ToString()}"
+                : $"Exception: {outcome.Exception.Message}";
         }
 
         /// <inheritdoc />
@@ -214,8 +214,8 @@ namespace NationalInstruments.SystemLink.Auth
             {
                 getResponse = await (GetWaitAndRetryPolicy(LongRetryCount, requestUri)).ExecuteAsync(async () =>
                 {
-                    var uri = CreateRequest(HttpMethod.Get, requestUri, whitelistedApiKey);
-                    return await _client.SendAsync(uri);
+                    var getRequest = CreateRequest(HttpMethod.Get, requestUri, whitelistedApiKey);
+                    return await _client.SendAsync(getRequest);
                 }).ConfigureAwait(false);
                 getResponse.EnsureSuccessStatusCode();
             }
@@ -224,8 +224,8 @@ namespace NationalInstruments.SystemLink.Auth
                 throw new HttpRequestException("Error when getting org", ex);
             }
 
-            var postResponseContentString = await getResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
-            var orgResponse = Deserialize<JsonOrgResponse>(postResponseContentString);
+            var getResponseContentString = await getResponse.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var orgResponse = Deserialize<JsonOrgResponse>(getResponseContentString);
             return ConvertToOrgResponse(orgResponse);
         }
 
@@ -485,8 +485,8 @@ namespace NationalInstruments.SystemLink.Auth
             {
                 responseMessage = await (GetWaitAndRetryPolicy(LongRetryCount, requestUri)).ExecuteAsync(async () =>
                 {
-                    var uri = CreateRequest(HttpMethod.Get, requestUri, apiKey);
-                    return await _client.SendAsync(uri);
+                    var getRequest = CreateRequest(HttpMethod.Get, requestUri, apiKey);
+                    return await _client.SendAsync(getRequest);
                 }).ConfigureAwait(false);
                 responseMessage.EnsureSuccessStatusCode();
             }
@@ -495,8 +495,8 @@ namespace NationalInstruments.SystemLink.Auth
                 throw new HttpRequestException("Error when getting workspaces", ex);
             }
 
-            var postResponseContentString = await responseMessage.Content.ReadAsStringAsync().ConfigureAwait(false);
-            var response = Deserialize<JsonListWorkspacesResponse>(postResponseContentString);
+            var responseContentString = await responseMessage.Content.ReadAsStringAsync().ConfigureAwait(false);
+            var response = Deserialize<JsonListWorkspacesResponse>(responseContentString);
             return ConvertToListWorkspacesResponse(response);
 
         }
