@@ -118,8 +118,7 @@ namespace NationalInstruments.SystemLink.Auth
 
         private static bool HasAction(string requiredAction, AuthStatement statement)
         {
-            var actions = statement.Actions;
-            return AnyMatch(requiredAction, actions);
+            return AnyMatch(requiredAction, statement.Actions);
         }
 
         /// <summary>

@@ -348,14 +348,13 @@ namespace NationalInstruments.SystemLink.Auth
             HttpResponseMessage response;
             try
             {
-                var responseTask = GetWaitAndRetryPolicy(ShortRetryCount, requestUri).ExecuteAsync(async () =>
+                // No EnsureSuccessStatusCode here, because 401 is an expected answer and mapped to
+                // a failure result below.
+                response = await GetWaitAndRetryPolicy(ShortRetryCount, requestUri).ExecuteAsync(async () =>
                 {
                     var request = CreateAuthRequest(requestUri, apiKey);
                     return await _client.SendAsync(request);
                 }).ConfigureAwait(false);
-                // No EnsureSuccessStatusCode here, because 401 is an expected answer and mapped to
-                // a failure result below.
-                response = await responseTask;
             }
             catch (HttpRequestException ex)
             {
